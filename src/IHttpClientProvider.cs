@@ -1,0 +1,9 @@
+namespace Updates;
+
+/// <summary>
+/// Supplies a new client per call.
+/// </summary>
+public interface IHttpClientProvider
+{
+	IHttpClient CreateClient();
+}
