@@ -110,5 +110,5 @@ internal class CheckService
     /// A manifest sitting directly in the scan root has no directory part, so this returns "." in
     /// that case.
     /// </summary>
-    private static string GetDirectoryName(string directory) => Path.GetDirectoryName(directory) ?? ".";
+    private static string GetDirectoryName(string directory) => Path.GetDirectoryName(directory) is { Length: > 0 } name ? name : ".";
 }
