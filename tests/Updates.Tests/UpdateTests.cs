@@ -70,7 +70,7 @@ public sealed class UpdateTests : IDisposable
 	[Fact]
 	public async Task Update_ThrowsOnAHashMismatch_AndLeavesNoFileBehind()
 	{
-		// The good file is downloaded and logged first, with no log given.
+		// The good file comes first, so its download passes the logging step while no log is given.
 		var products = new[] { Serve("product", new() { ["good.txt"] = "good", ["bad.txt"] = "bad" }, wrongHash: "bad.txt") };
 
 		await Assert.ThrowsAsync<InvalidDataException>(() => new Updates().Update(products));
