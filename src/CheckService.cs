@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Runtime.CompilerServices;
-using System.Runtime.CompilerServices;
 using System.Text.Json;
 using FunctionalProgramming;
-using System.Runtime.CompilerServices;
 using System.IO;
 using System.Threading.Tasks;
 using static FunctionalProgramming.Prelude;

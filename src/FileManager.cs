@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.Runtime.CompilerServices;
-using System.Runtime.CompilerServices;
 using System.IO;
 using System.Threading.Tasks;
 

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using System.Net.Http;
 using System.Threading.Tasks;
 
