@@ -107,5 +107,5 @@ internal class CheckService
     /// A manifest sitting directly in the scan root has no directory part, so this returns "." in
     /// that case.
     /// </summary>
-    private static string GetDirectoryName(string directory) => Path.GetDirectoryName(directory) is { Length: > 0 } name ? name : ".";
+    private static string GetDirectoryName(string path) => Path.GetDirectoryName(path) is { Length: > 0 } name ? name : ".";
 }

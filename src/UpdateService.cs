@@ -36,7 +36,7 @@ namespace Updates
 			// into this one.
 			return Some(GetBasePath(AppContext.BaseDirectory)(UpdatesPath.UpdateCacheCatalog))
 				.If(Directory.Exists, updateCacheDir => Directory.Delete(updateCacheDir, true))
-				.Map(updateCacheDir => (getInstallPath: GetUpdateCashePath(updateCacheDir), getAppPath: GetBasePath(AppContext.BaseDirectory)))
+				.Map(updateCacheDir => (getInstallPath: GetUpdateCachePath(updateCacheDir), getAppPath: GetBasePath(AppContext.BaseDirectory)))
 				.Tap(tuple => UpdateOutdatedProducts(outdatedProducts, tuple.getInstallPath, tuple.getAppPath, log))
 				.Tap(tuple => SelfUpdateAsNeeded(tuple.getAppPath, log));
 		}
@@ -79,7 +79,7 @@ namespace Updates
 										}
 										return (tmpPath, bytes);
 									})
-									.Tap(tuple1 => _fileManager.MoveFile(tuple1.tmpPath, installPath))
+									.Tap(download => _fileManager.MoveFile(download.tmpPath, installPath))
 									.Tap(_ => log.Tap(func => func($"📥 {file.Path} downloaded")))))
 					).Tap(_ =>
 						_fileManager.WriteAllText(getInstallPath(NormalizePath(product.LocalPath, "manifest.json")), JsonSerializer.Serialize(product.RemoteManifest, _options)))
@@ -112,11 +112,11 @@ namespace Updates
 							.ForEach(async file =>
 							{
 								var rel = Path.GetRelativePath(updateCacheDir, file);
-								var p = getFromAppPath(rel);
-								Directory.CreateDirectory(Path.GetDirectoryName(p)!);
+								var destination = getFromAppPath(rel);
+								Directory.CreateDirectory(Path.GetDirectoryName(destination)!);
 								// Overwrites existing files so the delivered updater replaces the
 								// installed one.
-								File.Copy(file, p, true);
+								File.Copy(file, destination, true);
 								await log.Tap(func => func(
 									$"✅ {rel}"));
 							})))
@@ -130,7 +130,7 @@ namespace Updates
 		private static Func<string, string> GetBasePath(string baseDirectory) =>
 			path => Path.Combine(baseDirectory, path);
 
-		private static Func<string, string> GetUpdateCashePath(string updateCacheDir) =>
+		private static Func<string, string> GetUpdateCachePath(string updateCacheDir) =>
 			GetBasePath(updateCacheDir);
 
 		/// <summary>
