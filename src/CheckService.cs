@@ -43,8 +43,8 @@ internal class CheckService
         foreach (var fileName in
                  _fileManager.ScanDirectory(directory, ManifestFileName, SearchOption.AllDirectories)
                      .Where(s => Path.GetDirectoryName(s).AsOption().Match(subPath =>
-                         subPath.Contains("update-cache", StringComparison.OrdinalIgnoreCase) == false &&
-                         subPath.Contains("backup", StringComparison.OrdinalIgnoreCase) == false, () => false)))
+                         subPath.Contains(UpdatesPath.UpdateCacheCatalog, StringComparison.OrdinalIgnoreCase) == false &&
+                         subPath.Contains(UpdatesPath.BackupCatalog, StringComparison.OrdinalIgnoreCase) == false, () => false)))
         {
             var json = await _fileManager.ReadAllText(fileName);
 

@@ -82,7 +82,7 @@ namespace Updates
 									.Tap(download => _fileManager.MoveFile(download.tmpPath, installPath))
 									.Tap(_ => log.Tap(func => func($"📥 {file.Path} downloaded")))))
 					).Tap(_ =>
-						_fileManager.WriteAllText(getInstallPath(NormalizePath(product.LocalPath, "manifest.json")), JsonSerializer.Serialize(product.RemoteManifest, _options)))
+						_fileManager.WriteAllText(getInstallPath(NormalizePath(product.LocalPath, CheckService.ManifestFileName)), JsonSerializer.Serialize(product.RemoteManifest, _options)))
 					.Tap(_ => log.Tap(
 						func => func($"💾 Manifest {product.ProductName} updated."))))
 			);
