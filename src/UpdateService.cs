@@ -97,14 +97,10 @@ namespace Updates
 			Func<string, string> getFromAppPath,
 			Option<Func<string, Task>> log = default)
 		{
-			Option<string> result =
-				Some(getFromAppPath(Path.Combine(UpdatesPath.UpdateCacheCatalog, "updater")));
-
-			result = result.Where(updaterDir =>
-				Directory.Exists(updaterDir) && Directory.EnumerateFileSystemEntries(updaterDir).Any());
-
 			return
-				result
+				Some(getFromAppPath(Path.Combine(UpdatesPath.UpdateCacheCatalog, "updater")))
+					.Where(updaterDir =>
+						Directory.Exists(updaterDir) && Directory.EnumerateFileSystemEntries(updaterDir).Any())
 					.Tap(_ => log
 						.Tap(func => func("🔄 Updater update started...")))
 					.Tap(updaterDir => Some(getFromAppPath(UpdatesPath.UpdateCacheCatalog))
